@@ -1,0 +1,10 @@
+namespace DorroTo
+{
+    public class ResponseProcessor
+    {
+        public ResponseProcessor()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Windows.Forms;
+
+namespace DorroTo
+{
+    class SendKeyOnActiveWindow:ICommand
+    {
+        Logger log;
+        #region ICommand Members
+
+        public ReturnInfo Execute(ArgumentInfo argInfo)
+        {
+            try
+            {
+                // The logger is created inside the try. If reading "LogName" throws, log is still
+                // null when the catch block runs.
+                log = new Logger(argInfo.GetValue("LogName").ToString());
+                VariableUtility variableUtility = new VariableUtility(argInfo.GetValue("LogName").ToString());
+                variableUtility.SetVariable(argInfo.Arguments);
+                // Any failure is logged and swallowed. The caller always gets null, whether the
+                // macro succeeded or not.
+                variableUtility.ExecuteMacro("PUSHDATAONACTIVE");
+            }
+            catch (Exception ex)
+            {
+                log.Error("Exception In SendKeyOnActiveWindow Execute", ex);
+            }
+            return null;
+        }
+
+        #endregion
+    }
+    
+}
