@@ -44,6 +44,21 @@ namespace DorroTo
 			this.BUFFER_SIZE_DOWNLOAD=sizeToDownload;
 		}
 
+		public AsynchRequestResponse(string host,string port,string username,string password,int sizeToDownload,int sizeToUpload)
+			: this(host,port,username,password,"AsynchRequestResponse",sizeToDownload,sizeToUpload)
+		{
+		}
+
+		/// <summary>
+		/// Posts the file as multipart form data through AsynchResponse with the same proxy and
+		/// buffer sizes; returns the server's answer, or "-1" when the upload failed.
+		/// </summary>
+		public string uploadData(string url, NameValueCollection querystring, string upLoadFile)
+		{
+			AsynchResponse upload=new AsynchResponse(host,port,username,password,BUFFER_SIZE_DOWNLOAD,BUFFER_SIZE_UPLOAD);
+			return upload.uploadData(url,querystring,upLoadFile);
+		}
+
 		public byte[] downloadData(string url, NameValueCollection querystring)
 		{
 			log.Debug("Start downloadData ");

@@ -1,5 +1,4 @@
 using System;
-using TORVORIX_Automation;
 using System.IO;
 
 namespace DorroTo

@@ -21,6 +21,7 @@ namespace DorroTo
         {
             // argInfo must supply "LogName"; without it, this fails before the macro runs.
             var varUtil = new VariableUtility(argInfo.GetValue("LogName").ToString());
+            varUtil.SetVariable(argInfo.Arguments);
             varUtil.ExecuteMacro("CLOSEWINDOW");
             return null;
         }

@@ -16,6 +16,7 @@ namespace DorroTo
             // "LogName" must be present in argInfo, otherwise this throws before the macro runs.
             // There is no catch here, so exceptions reach the caller.
             VariableUtility variableUtility = new VariableUtility(argInfo.GetValue("LogName").ToString());
+            variableUtility.SetVariable(argInfo.Arguments);
             variableUtility.ExecuteMacro("MAXIMIZEWINDOW");
             return null;
         }

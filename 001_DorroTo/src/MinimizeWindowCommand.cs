@@ -16,6 +16,7 @@ namespace DorroTo
             // Throws if the LogName argument is missing and GetValue returns null.
             string strLogName = argInfo.GetValue("LogName").ToString();           
              VariableUtility varUtil = new VariableUtility(strLogName); 
+            varUtil.SetVariable(argInfo.Arguments);
             object retVal = varUtil.ExecuteMacro("MINIMIZEWINDOW");
             return null;
         }

@@ -1,16 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using MetaShare.Common.Core.Logging;
 using System.Xml.XPath;
 using System.Xml;
-using MetaShare.Common.Core;
 using System.Configuration;
 using DorroTo.XML.Exception;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using DorroTo.SqlProcessor.Common;
-using DorroTo.Browser.Common;
 using System.Diagnostics;
 
 namespace DorroTo

@@ -23,8 +23,7 @@ namespace DorroTo
             }
             else if (OperationType.Equals("DECIMAL"))
             {
-                // DECIMAL is handled by the string operation, not a numeric one.
-                return new StringOperation();
+                return new DecimalOperation();
             }
             else if (OperationType.Equals("DOUBLE"))
             {

@@ -8,7 +8,7 @@ namespace DorroTo
     /// </summary>
     class ReturnInfo
     {
-        private Dictionary<string, object> returnValues = new Dictionary<string, object>();
+        protected Dictionary<string, object> returnValues = new Dictionary<string, object>();
 
         public object GetValue(string key)
         {

@@ -6,6 +6,12 @@ namespace DorroTo
     class SendKeyOnActiveWindow:ICommand
     {
         Logger log;
+
+        protected virtual string MacroName
+        {
+            get { return Constant.INDENTIFIER_SENDKEYACTIVEWINDOWMACRO; }
+        }
+
         #region ICommand Members
 
         public ReturnInfo Execute(ArgumentInfo argInfo)
@@ -19,7 +25,7 @@ namespace DorroTo
                 variableUtility.SetVariable(argInfo.Arguments);
                 // Any failure is logged and swallowed. The caller always gets null, whether the
                 // macro succeeded or not.
-                variableUtility.ExecuteMacro("PUSHDATAONACTIVE");
+                variableUtility.ExecuteMacro(MacroName);
             }
             catch (Exception ex)
             {

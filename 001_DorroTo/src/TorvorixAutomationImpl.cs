@@ -1,8 +1,5 @@
 using System;
 using System.Windows.Forms;
-using TSUserExLib;
-using Interfaces;
-using TORVORIX_Automation;
 using DorroTo.dwwmonitorref;
 
 namespace DorroTo
@@ -27,7 +24,7 @@ namespace DorroTo
             // Log files go under the Log folder next to the executable, one per log name, e.g.
             // "Log\\job1.log".
             macrolognamewithpath = Application.StartupPath + "\\Log\\" + logname + ".log";
-            log = new Logger(macrolognamewithpath);
+            log = new Logger(logname);
         }
 
         public void SendKeyStroke(string winTitle, string key, string macroname)
@@ -239,7 +236,7 @@ namespace DorroTo
             argsInfo.SetValue("LogFilePath", macrolognamewithpath);
             cmd = new CloseWindowCommand();
             retInfo = cmd.Execute(argsInfo);
-            return retInfo.GetBoolValue("BOOL_VAL");
+            return retInfo != null && retInfo.GetBoolValue("BOOL_VAL");
         }
 
         public bool EndProcess(string processName)
@@ -249,7 +246,7 @@ namespace DorroTo
             argsInfo.SetValue("LogFilePath", macrolognamewithpath);
             cmd = new EndProcessCommand();
             retInfo = cmd.Execute(argsInfo);
-            return retInfo.GetBoolValue("BOOL_VAL");
+            return retInfo != null && retInfo.GetBoolValue("BOOL_VAL");
         }
 
         public bool ActivateWindow(string winTitle)
@@ -269,7 +266,7 @@ namespace DorroTo
             argsInfo.SetValue("LogFilePath", macrolognamewithpath);
             cmd = new MaximizeWindowCommand();
             retInfo = cmd.Execute(argsInfo);
-            return retInfo.GetBoolValue("BOOL_VAL");
+            return retInfo != null && retInfo.GetBoolValue("BOOL_VAL");
         }
 
         public bool MinimizeWindow(string winTitle)
@@ -279,7 +276,7 @@ namespace DorroTo
             argsInfo.SetValue("LogFilePath", macrolognamewithpath);
             cmd = new MinimizeWindowCommand();
             retInfo = cmd.Execute(argsInfo);
-            return retInfo.GetBoolValue("BOOL_VAL");
+            return retInfo != null && retInfo.GetBoolValue("BOOL_VAL");
         }
 
         

@@ -7,6 +7,7 @@ namespace IxveliaMaximHttpController
 	using ICSharpCode.SharpZipLib.Zip;
     using log4net;
     using Microsoft.Win32;
+    using DorroTo;
 
 
     /// <summary>

@@ -2,10 +2,9 @@ using System;
 using System.Data;
 using System.Text;
 using System.IO;
-using MetaShare.Common.Core.Logging;
 using System.Windows.Forms;
 using DorroTo.SqlProcessor.Common;
-using System.Data.Odbc;
+using System.Data.Common;
 
 namespace DorroTo.SqlProcessor
 {
@@ -13,12 +12,12 @@ namespace DorroTo.SqlProcessor
     {
         Logger log ;
         DataSet reader;
-        OdbcDataReader odbcReader;
+        DbDataReader odbcReader;
         DorroTo.RequestInfo.Request info;
         private string fileName = "";
         private string logName = "";
 
-        public DataFormatter(OdbcDataReader _reader, DorroTo.RequestInfo.Request _info, string _logName)
+        public DataFormatter(DbDataReader _reader, DorroTo.RequestInfo.Request _info, string _logName)
         {
             info = _info;
             odbcReader = _reader;
