@@ -290,6 +290,7 @@ namespace IxveliaMaximHttpController
                 // Logged at Debug rather than Error because an oversized result is an expected
                 // outcome.
                 log.Debug("Extracted Data Reached to the maximum size of " + maximumSizeInMB + " MB.");
+                File.Delete(zipFileWithPath);
                 throw fse;
             }
             catch (Exception e)

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Web;
+using System.Security;
 using EvraFen;
 using XMLGenerateLIB;
 using DorroTo.RequestInfo;
@@ -87,7 +87,7 @@ namespace DorroTo.SqlProcessor.Common
                     {
                         Exception cause = (ex is TargetInvocationException && ex.InnerException != null) ? ex.InnerException : ex;
                         log.Error("Error in command " + command.Name, cause);
-                        setStatus("-1", HttpUtility.HtmlAttributeEncode(cause.Message), "Y");
+                        setStatus("-1", SecurityElement.Escape(cause.Message), "Y");
                         throw new TerminateException(cause);
                     }
                 }
@@ -166,7 +166,7 @@ namespace DorroTo.SqlProcessor.Common
                     return method.Invoke(target, values);
                 }
             }
-            throw new Exception("Unknown command or missing arguments: " + command.Name + " " + methodName);
+            throw new Exception("Unknown command or arguments: " + methodName);
         }
 
         private void setOutPut(XMLNode command, object result)

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Configuration;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Xunit;
+
+// The project's classes share static state (Manager.configObj, the folders beside the program).
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// The folders beside the program, the settings, and a local HTTP server standing in for the
+/// central server.
+/// </summary>
+static class Env
+{
+    public static readonly string Startup = Application.StartupPath;
+
+    public static string Path(string relative)
+    {
+        return System.IO.Path.Combine(Startup, relative);
+    }
+
+    /// <summary>
+    /// Empties the working folders beside the program, as a fresh install has them.
+    /// </summary>
+    public static void FreshFolders()
+    {
+        foreach (string folder in new[] { "Request", "Response", "Upload", "Log", "Serial" })
+        {
+            if (Directory.Exists(Path(folder)))
+            {
+                Directory.Delete(Path(folder), true);
+            }
+            Directory.CreateDirectory(Path(folder));
+        }
+    }
+
+    static Env()
+    {
+        // Mono's HttpUtility, on first use, switches ConfigurationManager to its web settings, which
+        // under the test host are not the settings of this assembly; an encoder set first avoids it.
+        System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
+    }
+
+    public static void SetSetting(string key, string value)
+    {
+        Configuration config = ConfigurationManager.OpenExeConfiguration(typeof(Env).Assembly.Location);
+        config.AppSettings.Settings.Remove(key);
+        config.AppSettings.Settings.Add(key, value);
+        config.Save();
+        ConfigurationManager.RefreshSection("appSettings");
+    }
+
+    public static bool WaitFor(Func<bool> condition, int seconds = 20)
+    {
+        DateTime end = DateTime.Now.AddSeconds(seconds);
+        while (!condition() && DateTime.Now < end)
+        {
+            Thread.Sleep(100);
+        }
+        return condition();
+    }
+}
+
+/// <summary>
+/// Answers GET with the text kept for its path and records each request, body included.
+/// </summary>
+class LocalServer : IDisposable
+{
+    public class Received
+    {
+        public string Method;
+        public Uri Url;
+        public byte[] Body;
+    }
+
+    public const string Prefix = "http://127.0.0.1:8085/";
+    public readonly Dictionary<string, string> Answers = new Dictionary<string, string>();
+    public readonly List<Received> Requests = new List<Received>();
+    private readonly HttpListener listener = new HttpListener();
+
+    public LocalServer()
+    {
+        listener.Prefixes.Add(Prefix);
+        listener.Start();
+        new Thread(Serve) { IsBackground = true }.Start();
+    }
+
+    private void Serve()
+    {
+        while (listener.IsListening)
+        {
+            HttpListenerContext context;
+            try { context = listener.GetContext(); }
+            catch (Exception) { return; }
+            MemoryStream body = new MemoryStream();
+            context.Request.InputStream.CopyTo(body);
+            string answer;
+            lock (Requests)
+            {
+                Requests.Add(new Received { Method = context.Request.HttpMethod, Url = context.Request.Url, Body = body.ToArray() });
+                if (!Answers.TryGetValue(context.Request.Url.AbsolutePath, out answer)) answer = "";
+            }
+            byte[] data = Encoding.ASCII.GetBytes(answer);
+            context.Response.OutputStream.Write(data, 0, data.Length);
+            context.Response.Close();
+        }
+    }
+
+    public List<Received> Snapshot()
+    {
+        lock (Requests) { return new List<Received>(Requests); }
+    }
+
+    public void Dispose()
+    {
+        listener.Close();
+    }
+}
