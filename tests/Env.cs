@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Net;
+using System.Reflection;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
@@ -46,13 +47,16 @@ static class Env
         System.Web.Util.HttpEncoder.Current = new System.Web.Util.HttpEncoder();
     }
 
+    /// <summary>
+    /// Changes a setting in this process only: Mono builds AppSettings anew, on each read, from the
+    /// configuration it loaded, and that is changed here; the file stays as shipped.
+    /// </summary>
     public static void SetSetting(string key, string value)
     {
-        Configuration config = ConfigurationManager.OpenExeConfiguration(typeof(Env).Assembly.Location);
-        config.AppSettings.Settings.Remove(key);
-        config.AppSettings.Settings.Add(key, value);
-        config.Save();
-        ConfigurationManager.RefreshSection("appSettings");
+        ConfigurationManager.AppSettings.Get(key);
+        object system = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+        Configuration loaded = (Configuration)system.GetType().GetField("cfg", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(system);
+        loaded.AppSettings.Settings[key].Value = value;
     }
 
     public static bool WaitFor(Func<bool> condition, int seconds = 20)

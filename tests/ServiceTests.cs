@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data.Odbc;
 using System.IO;
 using System.Linq;
@@ -74,12 +75,13 @@ public class ServiceTests
             "<SendKeyStroke winTitle=\"" + window + "\" key=\"C-4711\" macroname=\"\"/>" +
             "<GetWindowText winTitle=\"" + window + "\" macroname=\"\" output=\"customernum\"/>" +
             "<Operation type=\"DATE\" method=\"Increment\" op1=\"2020-01-30\" op2=\"3\" args=\"yyyy-MM-dd\" output=\"nextdate\"/>" +
+            "<RunApplication path=\"/bin/sh\" args=\"-c exit\" output=\"started\"/>" +
             "</Appointment>");
 
         string response = File.ReadAllText(Env.Path("Response/appt_42.txt"));
         Assert.Contains("<AppointmentResponse id=\"42\" dms=\"DMS\" agent=\"A1\" >", response);
         Assert.Contains("<success code=\"0\" value=\"SUCCESS\"/><dealercode>1001</dealercode>", response);
-        Assert.Contains("<customernum>C-4711</customernum><nextdate>2020-02-02</nextdate>", response);
+        Assert.Contains("<customernum>C-4711</customernum><nextdate>2020-02-02</nextdate><started>True</started>", response);
         Assert.Contains("<FilePath>" + Env.Startup + "\\Response\\appt_42.txt</FilePath>", File.ReadAllText(Env.Path("Upload/appt_42")));
     }
 
@@ -106,6 +108,32 @@ public class ServiceTests
     }
 
     [Fact]
+    public void GroupPingAsksForEveryDealerAndAnswersForTheDealerOfTheRequest()
+    {
+        Manager.configObj = new PCAgentConfiguration { Dealers = new List<Dealer> { new Dealer { DealerCode = "1001" }, new Dealer { DealerCode = "1002" } } };
+        Env.SetSetting("GroupPing", "Y");
+        try
+        {
+            using (LocalServer server = new LocalServer())
+            {
+                server.Answers["/inbox"] = "<Appointment DealerID=\"1002\" id=\"5\" SaveToFileName=\"appt_5\"/>";
+                new NavigateXML("RG_1001", "RG_1001", "1001", "N", "RG_").doNavigate();
+                Assert.Equal("?dealerID=RG_1001|RG_1002&", Uri.UnescapeDataString(server.Snapshot()[0].Url.Query));
+                Assert.Equal(server.Answers["/inbox"], File.ReadAllText(Env.Path("Request/RG_1002_Request.xml")));
+                Assert.Contains("<dealercode>1002</dealercode>", File.ReadAllText(Env.Path("Response/appt_5.txt")));
+
+                server.Answers["/inbox"] = "<Appointment DealerID=\"../../../x\" SaveToFileName=\"appt_6\"/>";
+                new NavigateXML("RG_1001", "RG_1001", "1001", "N", "RG_").doNavigate();
+                Assert.Contains("<error code=\"-1\" value=\"Invalid DealerID in request: ../../../x\"/>", File.ReadAllText(Env.Path("Response/Error_.txt")));
+            }
+        }
+        finally
+        {
+            Env.SetSetting("GroupPing", "N");
+        }
+    }
+
+    [Fact]
     public void ExtractionRequestWritesReportsFromPostgreSqlOverOdbc()
     {
         using (OdbcConnection connection = new OdbcConnection(PostgreSql))
@@ -125,21 +153,23 @@ public class ServiceTests
             "<ConnectionString>" + PostgreSql + "</ConnectionString>" +
             "<SQLStatement>SELECT ro_number, customer FROM repair_orders ORDER BY ro_number</SQLStatement>";
         XMLNode root = new XMLLoader().getXMLAsNode("<ReportGen>" +
-            "<Request><OutPutFileType>CSV</OutPutFileType>" + request + "</Request>" +
-            "<request><OutPutFileType>XML</OutPutFileType><FetchLargeData>true</FetchLargeData>" + request + "</request></ReportGen>");
+            "<Request><OutPutFileType>CSV</OutPutFileType><FetchLargeData>true</FetchLargeData>" + request + "</Request>" +
+            "<request><OutPutFileType>XML</OutPutFileType>" + request + "</request></ReportGen>");
 
         XmlTaskProcessor processor = new XmlTaskProcessor("RG_1001");
         processor.SetSaveToFileName("RO_1001");
         processor.ProcessCommands(root.Childs);
 
         Assert.Equal("Y", processor.getOutPut()["reportcompleted"]);
-        Assert.Equal(Env.Startup + "\\Response\\RO_1001.csv", processor.GetReportList()[0]);
-        Assert.Equal("ro_number,customer," + Environment.NewLine + "1,Ann," + Environment.NewLine + "2,Bob," + Environment.NewLine,
-            File.ReadAllText(processor.GetReportList()[0]));
-        string large = File.ReadAllText(processor.GetReportList()[1]);
-        File.Delete(processor.GetReportList()[1]);
-        Assert.Contains("<Header><Col>ro_number</Col><Col>customer</Col></Header>", large);
-        Assert.Contains("<customer><![CDATA[Bob]]></customer>", large);
+        // FetchLargeData streams to <ClientCode>_RO_<date>.csv beside the program.
+        string large = File.ReadAllText(processor.GetReportList()[0]);
+        File.Delete(processor.GetReportList()[0]);
+        Assert.StartsWith(Env.Startup + "\\C1_RO_", processor.GetReportList()[0]);
+        Assert.Equal("ro_number,customer," + Environment.NewLine + "1,Ann," + Environment.NewLine + "2,Bob," + Environment.NewLine, large);
+        Assert.Equal(Env.Startup + "\\Response\\RO_1001.xml", processor.GetReportList()[1]);
+        string xml = File.ReadAllText(processor.GetReportList()[1]);
+        Assert.Contains("<Header><Col>ro_number</Col><Col>customer</Col></Header>", xml);
+        Assert.Contains("<customer><![CDATA[Bob]]></customer>", xml);
     }
 
     [Fact]

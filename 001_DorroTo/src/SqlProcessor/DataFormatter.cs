@@ -329,6 +329,7 @@ namespace DorroTo.SqlProcessor
         {
             log.Debug("In convertDataAsXML");
             StringBuilder str = new StringBuilder();
+            fileName = Application.StartupPath + "\\Response\\" + fileName + ".xml";
             DataTable data = reader.Tables[0];
             int colCount = data.Columns.Count;
             str.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
