@@ -67,14 +67,16 @@ namespace DorroTo.SqlProcessor.Common
                         }
                         else if (command.Name.Equals("Operation", StringComparison.OrdinalIgnoreCase))
                         {
-                            IOperation operation = new OperationTypeFactory().GetOperation(getAttribute(command, "type") ?? "");
+                            string type = getAttribute(command, "type");
+                            string args = getAttribute(command, "args");
+                            IOperation operation = new OperationTypeFactory().GetOperation(type ?? "");
                             if (operation == null)
                             {
-                                throw new Exception("Unknown operation type: " + getAttribute(command, "type"));
+                                throw new Exception("Unknown operation type: " + type);
                             }
-                            if (getAttribute(command, "args") != null)
+                            if (args != null)
                             {
-                                operation.SetAruments(getAttribute(command, "args"));
+                                operation.SetAruments(args);
                             }
                             setOutPut(command, invoke(operation, typeof(IOperation), getAttribute(command, "method") ?? "", command));
                         }
