@@ -5,7 +5,9 @@ uploads (the real one is a server that commands other machines and is not rebuil
   GET  /inbox?dealerID=ID   answers the request kept in DIR/inbox/ID.xml (for "A|B", the first
                             such file), once: it is then renamed ID.xml.served; empty when none.
   POST /upload?...          multipart form data: each file part is stored in DIR/uploads/, with
-                            the query values beside it in <file>.query (one name=value a line).
+                            the query values beside it in <file>.query (one name=value a line);
+                            a later upload of a name already stored goes beside it, as
+                            <stem>.1<ext>, <stem>.2<ext> and so on.
 
 Usage: central_server.py [--port 8085] [--dir DIR]   (listens on 127.0.0.1 only)
 """
@@ -64,6 +66,11 @@ class Handler(BaseHTTPRequestHandler):
         os.makedirs(folder, exist_ok=True)
         stored = 0
         for name, data in multipart_files(body, self.headers.get('Content-Type')):
+            stem, ext = os.path.splitext(name)
+            copy = 0
+            while os.path.exists(os.path.join(folder, name)):
+                copy += 1
+                name = '%s.%d%s' % (stem, copy, ext)
             with open(os.path.join(folder, name), 'wb') as upload:
                 upload.write(data)
             with open(os.path.join(folder, name + '.query'), 'w') as query:

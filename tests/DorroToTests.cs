@@ -91,6 +91,7 @@ public class DorroToTests
             Assert.Equal("1001", data.DealerID);
             Assert.Equal("r1", data.SaveToFileName);
             Assert.Equal(server.Answers["/inbox"], File.ReadAllText(Env.Path("Request/RG_1001_Request.xml")));
+            Assert.Contains("Parse Start", File.ReadAllText(Env.Path("Log/RG_1001.log")));
             Assert.Equal(1, parsar.getRequestType());
             parsar.xmlRequest = "<Appointment/>";
             Assert.Equal(2, parsar.getRequestType());

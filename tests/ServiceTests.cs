@@ -23,6 +23,8 @@ public class ServiceTests
     public ServiceTests()
     {
         Env.FreshFolders();
+        // No watcher posts the instructions that these tests read in Upload/, so none is waited for.
+        Env.SetSetting("waitForUploadData", "N");
         Manager.configObj = null;
         Manager.busySession.Clear();
     }

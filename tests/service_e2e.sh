@@ -42,6 +42,13 @@ cat > "$central/inbox/BI_1002.xml" << XML
 </Appointment>
 XML
 echo "not xml" > "$central/inbox/1003.xml"
+cat > "$central/inbox/3001.xml" << XML
+<PartsGen DealerID="3001" id="21" SaveToFileName="parts_3001" Encrypt="false">
+  <Request><OutPutFileType>XML</OutPutFileType><ConnectionString>$conn</ConnectionString><SQLStatement>SELECT ro_number FROM repair_orders</SQLStatement></Request>
+  <Request><OutPutFileType>CSV</OutPutFileType><SaveToFileName>stock_3001</SaveToFileName><Delimeter>,</Delimeter><IncludeHeader>Y</IncludeHeader>
+    <ConnectionString>$conn</ConnectionString><SQLStatement>SELECT customer FROM repair_orders</SQLStatement></Request>
+</PartsGen>
+XML
 
 start_service
 check "the service creates its folders beside the executable and the Automation folder" \
@@ -54,6 +61,7 @@ cat > "$bin/Serial/agent.xml" << XML
   <Dealers DealerCode="1001" RgTimeFrom="00:00" RgTimeTo="23:59" BiTimeFrom="00:00" BiTimeTo="00:00" $past />
   <Dealers DealerCode="1002" RgTimeFrom="00:00" RgTimeTo="23:59" BiTimeFrom="00:00" BiTimeTo="23:59" $past />
   <Dealers DealerCode="1003" RgTimeFrom="00:00" RgTimeTo="23:59" BiTimeFrom="00:00" BiTimeTo="00:00" $past />
+  <Dealers DealerCode="3001" RgTimeFrom="00:00" RgTimeTo="23:59" BiTimeFrom="00:00" BiTimeTo="00:00" $past />
   <Dealers DealerCode="1004" RgTimeFrom="00:00" RgTimeTo="23:59" BiTimeFrom="00:00" BiTimeTo="00:00" OffTimeFrom="00:00" OffTimeTo="23:59" />
 </PCAgentConfiguration>
 XML
@@ -63,6 +71,8 @@ check "the dealer in its off window is never asked for" '! grep -q "dealerID=100
 check "the report is bulk-zipped, encrypted and posted" 'wait_for "[ -f $central/uploads/ZIP_RO_1001.zip ]" && grep -qx "encrypt=True" "$central/uploads/ZIP_RO_1001.zip.query" && ! unzipped "$central/uploads/ZIP_RO_1001.zip" | grep -q Ann'
 check "the default request's response is posted with its values" 'wait_for "[ -f $central/uploads/ZIP_appt_1002.zip ]" && unzipped "$central/uploads/ZIP_appt_1002.zip" | grep -q "<success code=\"0\" value=\"SUCCESS\"/><dealercode>1002</dealercode><customernum>C-1002</customernum><answer>42</answer>"'
 check "a request that is not XML gets an ErrorResponse posted" 'wait_for "[ -f $central/uploads/ZIP_.zip ]" && unzipped "$central/uploads/ZIP_.zip" | grep -q "<ErrorResponse><error code=\"1001\""'
+check "both reports of a non-bulk extraction are posted, each by its own name" \
+  'wait_for "[ -f $central/uploads/ZIP_parts_3001.1.zip ]" && grep -qx "innerZipFileName=parts_3001.xml" "$central/uploads/ZIP_parts_3001.zip.query" && unzipped "$central/uploads/ZIP_parts_3001.zip" | grep -q "<ro_number>" && grep -qx "innerZipFileName=stock_3001.csv" "$central/uploads/ZIP_parts_3001.1.zip.query" && unzipped "$central/uploads/ZIP_parts_3001.1.zip" | grep -q "^customer,"'
 stop_service
 
 # TestingMode, with the README's example configuration: the request is read from

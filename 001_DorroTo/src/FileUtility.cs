@@ -214,7 +214,8 @@ namespace DorroTo
             {                
                 // Bulk mode sends one zip containing every file under a single instruction.
                 // Otherwise each file gets its own instruction and wait. All of these share
-                // saveToFileName, so each instruction file overwrites the one before it.
+                // saveToFileName, so they need waitForUploadData Y: without that wait, each
+                // instruction file overwrites the one before it before the watcher posts it.
                 if (bulkUpload)
                 {
                     // If BulkFileZip fails it returns an empty string, and that empty name is

@@ -81,7 +81,7 @@ namespace DorroTo
             XMLData xxd = null;
             if (strXML != null)
             {
-                XMLReader xr = new XMLReader(strXML);
+                XMLReader xr = new XMLReader(this.logname);
                 xr.parse(strXML, null);
                 xxd = xr.Data;
             }
