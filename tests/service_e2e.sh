@@ -16,7 +16,13 @@ start_service() {
   (cd "$bin" && MONO_IOMAP=all exec mono mono-service.exe -l:service.lock FenmeVel.exe) < /dev/null > "$work/service.out" 2>&1 &
   wait_for "[ -f $bin/service.lock ]"
 }
-stop_service() { [ -f "$bin/service.lock" ] && kill "$(cat "$bin/service.lock")" 2> /dev/null; wait_for "[ ! -f $bin/service.lock ]"; rm -f "$bin/service.lock"; }
+# A session caught waiting for its upload (waitForUploadData Y) by the stop keeps mono-service alive
+# after its lock is gone: its response then waits for the stopped watcher. That process is ended.
+stop_service() {
+  local pid; pid=$(cat "$bin/service.lock" 2> /dev/null) || return 0
+  kill "$pid" 2> /dev/null; wait_for "[ ! -f $bin/service.lock ]"; rm -f "$bin/service.lock"
+  sleep 1; kill -9 "$pid" 2> /dev/null
+}
 unzipped() { python3 -c 'import sys, zipfile; z = zipfile.ZipFile(sys.argv[1]); print(z.read(z.namelist()[0]).decode())' "$1"; }
 
 stop_service
