@@ -26,6 +26,13 @@ public class AutomationTests
     }
 
     [Fact]
+    public void CommandsWithoutALogNameFailWithoutThrowing()
+    {
+        Assert.Null(new CaptureTextCommand().Execute(new ArgumentInfo(null)));
+        Assert.False(new TorvorixAutomationImpl(null).RunApplication("/bin/sh", new string[0]));
+    }
+
+    [Fact]
     public void MissingMacroLeavesNoCapturedText()
     {
         Assert.Null(new TorvorixAutomationImpl("automation").GetWindowText("win", "NO_SUCH_MACRO"));

@@ -34,6 +34,11 @@ public class DorroToTests
         Assert.False(schedule.isTimeForBidirection(Window("00:00", "23:59", "00:00", "23:59")));
         Assert.False(schedule.isTimeForReportExtraction(Window(pastFrom, pastTo, pastFrom, pastTo)));
         Assert.False(schedule.isRightTime("soon", "23:59"));
+        // A window that runs past midnight: from an hour ago round to two hours ago holds now,
+        // from an hour on round to an hour ago does not.
+        string hourAgo = DateTime.Now.AddHours(-1).ToString("HH:mm"), hourOn = DateTime.Now.AddHours(1).ToString("HH:mm");
+        Assert.True(schedule.isRightTime(hourAgo, pastTo));
+        Assert.False(schedule.isRightTime(hourOn, hourAgo));
     }
 
     [Fact]
@@ -80,16 +85,30 @@ public class DorroToTests
     }
 
     [Fact]
+    public void FormatterReplacesAnEarlierFileOfTheSameName()
+    {
+        DataSet rows = new DataSet();
+        rows.Tables.Add().Columns.Add("ro_number");
+        rows.Tables[0].Rows.Add("1");
+        DorroTo.RequestInfo.Request request = new DorroTo.RequestInfo.Request { SaveToFileName = "again", OutPutFileType = "CSV", IncludeHeader = "N", Delimeter = "," };
+        new DataFormatter(rows, request, "formatter").doFormatAndSaveToFile();
+        Assert.Equal("1," + Environment.NewLine, File.ReadAllText(new DataFormatter(rows, request, "formatter").doFormatAndSaveToFile()));
+        request.OutPutFileType = "XML";
+        new DataFormatter(rows, request, "formatter").doFormatAndSaveToFile();
+        new System.Xml.XmlDocument().Load(new DataFormatter(rows, request, "formatter").doFormatAndSaveToFile());
+    }
+
+    [Fact]
     public void RequestParsarDownloadsKeepsAndClassifiesTheRequest()
     {
         Manager.configObj = new PCAgentConfiguration();
         using (LocalServer server = new LocalServer())
         {
-            server.Answers["/inbox"] = "<ReportGen DealerID=\"1001\" SaveToFileName=\"r1\"/>";
+            server.Answers["/inbox"] = "<ReportGen DealerID=\"1001\" SaveToFileName=\"M\u00fcller\"/>";
             RequestParsar parsar = new RequestParsar("RG_1001");
             XMLData data = parsar.GetParsedData("1001");
             Assert.Equal("1001", data.DealerID);
-            Assert.Equal("r1", data.SaveToFileName);
+            Assert.Equal("M\u00fcller", data.SaveToFileName);
             Assert.Equal(server.Answers["/inbox"], File.ReadAllText(Env.Path("Request/RG_1001_Request.xml")));
             Assert.Contains("Parse Start", File.ReadAllText(Env.Path("Log/RG_1001.log")));
             Assert.Equal(1, parsar.getRequestType());

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -109,7 +110,7 @@ class LocalServer : IDisposable
                 Requests.Add(new Received { Method = context.Request.HttpMethod, Url = context.Request.Url, Body = body.ToArray() });
                 if (!Answers.TryGetValue(context.Request.Url.AbsolutePath, out answer)) answer = "";
             }
-            byte[] data = Encoding.ASCII.GetBytes(answer);
+            byte[] data = Encoding.UTF8.GetBytes(answer);
             context.Response.OutputStream.Write(data, 0, data.Length);
             context.Response.Close();
         }
@@ -123,5 +124,54 @@ class LocalServer : IDisposable
     public void Dispose()
     {
         listener.Close();
+    }
+}
+
+/// <summary>
+/// Answers each connection with a head that promises 100 bytes and sends 8 of them, then resets the
+/// connection or, when it stalls, leaves it open. With no connection it refuses them.
+/// </summary>
+class BrokenServer : IDisposable
+{
+    public readonly string Url;
+    private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+    private readonly List<TcpClient> open = new List<TcpClient>();
+
+    public BrokenServer(bool listen, bool stall)
+    {
+        listener.Start();
+        Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/inbox";
+        if (!listen)
+        {
+            listener.Stop();
+            return;
+        }
+        new Thread(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    TcpClient client = listener.AcceptTcpClient();
+                    client.GetStream().Read(new byte[4096], 0, 4096);
+                    byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 100\r\n\r\n<Request");
+                    client.GetStream().Write(head, 0, head.Length);
+                    lock (open) open.Add(client);
+                    if (!stall)
+                    {
+                        Thread.Sleep(500);
+                        client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Linger, new LingerOption(true, 0));
+                        client.Client.Dispose();
+                    }
+                }
+            }
+            catch (Exception) { }
+        }) { IsBackground = true }.Start();
+    }
+
+    public void Dispose()
+    {
+        listener.Stop();
+        lock (open) open.ForEach(client => client.Close());
     }
 }

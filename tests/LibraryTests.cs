@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
+using System.Net;
 using System.Text;
+using System.Threading.Tasks;
 using System.Xml.Serialization;
 using EvraFen;
 using IxveliaMaximHttpController;
@@ -60,6 +63,23 @@ public class LibraryTests
     }
 
     [Fact]
+    public void InboxThatIsRefusedCutOffOrStalledIsAnError()
+    {
+        foreach (bool[] server in new[] { new[] { false, false }, new[] { true, false }, new[] { true, true } })
+        {
+            using (BrokenServer broken = new BrokenServer(server[0], server[1]))
+            {
+                FileUtility controller = Controller();
+                controller.InboxURL = broken.Url;
+                byte[] contents = null;
+                Task<long> download = Task.Run(() => controller.GetInboxString("1001", ref contents));
+                Assert.True(((IAsyncResult)download).AsyncWaitHandle.WaitOne(TimeSpan.FromSeconds(150)));
+                Assert.True(download.IsFaulted);
+            }
+        }
+    }
+
+    [Fact]
     public void FileIsZippedAndPostedThenTheZipRemoved()
     {
         string file = Path.Combine(folder, "report.part.txt");
@@ -72,6 +92,14 @@ public class LibraryTests
             LocalServer.Received upload = server.Snapshot()[0];
             Assert.Equal("?dealerID=1001&", upload.Url.Query);
             Assert.Contains("filename=\"report.zip\"", Encoding.ASCII.GetString(upload.Body));
+        }
+        Assert.False(File.Exists(Path.Combine(folder, "report.zip")));
+
+        using (BrokenServer refusing = new BrokenServer(false, false))
+        {
+            FileUtility refused = Controller();
+            refused.UploadURL = refusing.Url;
+            Assert.Throws<WebException>(() => refused.ReturnFileFromPC("1001", new NameValueCollection(), file));
         }
         Assert.False(File.Exists(Path.Combine(folder, "report.zip")));
     }
@@ -99,6 +127,23 @@ public class LibraryTests
         withNamespace.AddNamespace("x", "urn:x");
         Assert.Contains("xmlns:x=\"urn:x\"", withNamespace.SerializeToXmlString(back, true));
         Assert.Null(withNamespace.DeserializeToObject("<Item Count=\"many\">"));
+    }
+
+    [Fact]
+    public void SerializationWritesAndReadsTheEncodingAsked()
+    {
+        string path = Path.Combine(folder, "encoded.xml");
+        Serialization file = new Serialization(path, typeof(Item));
+        Assert.True(file.SerializeToXml(new Item { Name = "M\u00fcller", Count = 2 }, false, false, Encoding.Unicode));
+        Assert.Equal(new byte[] { 0xFF, 0xFE }, File.ReadAllBytes(path).Take(2));
+        Assert.Equal("M\u00fcller", ((Item)file.DeserializeToObject()).Name);
+
+        Serialization text = new Serialization(typeof(Item));
+        string utf16 = text.SerializeToXmlString(new Item { Name = "M\u00fcller" }, false, false, true, Encoding.Unicode);
+        Assert.StartsWith("<?xml version=\"1.0\" encoding=\"utf-16\"?>", utf16);
+        Assert.Equal("M\u00fcller", ((Item)text.DeserializeToObject(utf16)).Name);
+        Assert.Equal("M\u00fcller", ((Item)text.DeserializeToObject(utf16, Encoding.Unicode)).Name);
+        Assert.StartsWith("<?xml version=\"1.0\" encoding=\"utf-8\"?>", text.SerializeToXmlString(new Item(), false, false, true, null));
     }
 
     [Fact]

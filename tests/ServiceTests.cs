@@ -156,7 +156,9 @@ public class ServiceTests
             "<SQLStatement>SELECT ro_number, customer FROM repair_orders ORDER BY ro_number</SQLStatement>";
         XMLNode root = new XMLLoader().getXMLAsNode("<ReportGen>" +
             "<Request><OutPutFileType>CSV</OutPutFileType><FetchLargeData>true</FetchLargeData>" + request + "</Request>" +
-            "<request><OutPutFileType>XML</OutPutFileType>" + request + "</request></ReportGen>");
+            "<request><OutPutFileType>XML</OutPutFileType>" + request + "</request>" +
+            "<Request><OutPutFileType>XML</OutPutFileType><FetchLargeData>true</FetchLargeData>" +
+            request.Replace("SELECT ro_number,", "SELECT ro_number AS \"ro number\",") + "</Request></ReportGen>");
 
         XmlTaskProcessor processor = new XmlTaskProcessor("RG_1001");
         processor.SetSaveToFileName("RO_1001");
@@ -172,6 +174,12 @@ public class ServiceTests
         string xml = File.ReadAllText(processor.GetReportList()[1]);
         Assert.Contains("<Header><Col>ro_number</Col><Col>customer</Col></Header>", xml);
         Assert.Contains("<customer><![CDATA[Bob]]></customer>", xml);
+        // An alias that is no XML name is encoded as one.
+        System.Xml.XmlDocument largeXml = new System.Xml.XmlDocument();
+        largeXml.Load(processor.GetReportList()[2]);
+        File.Delete(processor.GetReportList()[2]);
+        Assert.Equal("ro number", largeXml.SelectSingleNode("/Data/Header/Col").InnerText);
+        Assert.Equal("2", largeXml.SelectSingleNode("/Data/Row[2]/ro_x0020_number").InnerText);
     }
 
     [Fact]
@@ -194,6 +202,7 @@ public class ServiceTests
         UploadInstructionWatcher watcher = new UploadInstructionWatcher();
         using (LocalServer server = new LocalServer())
         {
+            server.Answers["/upload"] = "1";
             watcher.StartWatch();
             Assert.True(Env.WaitFor(() => server.Snapshot().Count > 0 && !File.Exists(Env.Path("Upload/resp_1"))));
             watcher.StopWatch();
@@ -204,6 +213,51 @@ public class ServiceTests
             Assert.Contains("name=\"uploadfile\"; filename=\"ZIP_resp_1.zip\"\r\nContent-Type: application/octet-stream\r\n\r\nPK", body);
             Assert.False(File.Exists(Env.Path("Response/resp_1.txt")));
         }
+    }
+
+    [Fact]
+    public void UploadThatTheServerDoesNotTakeKeepsTheFileForALaterTry()
+    {
+        new FileUtility("BI_1001").ReturnResponseFileFromPC("1001", "<r/>", "resp_2", false);
+        if (File.Exists(Env.Path("UploadTemp/resp_2"))) File.Delete(Env.Path("UploadTemp/resp_2"));
+        UploadInstructionWatcher watcher = new UploadInstructionWatcher();
+        using (LocalServer server = new LocalServer())
+        {
+            watcher.StartWatch();
+            Assert.True(Env.WaitFor(() => !File.Exists(Env.Path("Upload/resp_2"))));
+            watcher.StopWatch();
+        }
+        Assert.True(File.Exists(Env.Path("Response/resp_2.txt")));
+        Assert.True(File.Exists(Env.Path("UploadTemp/resp_2")));
+    }
+
+    [Fact]
+    public void OneUploaderPostsTwice()
+    {
+        File.WriteAllText(Env.Path("Response/twice.txt"), "rows");
+        using (LocalServer server = new LocalServer())
+        {
+            server.Answers["/upload"] = "1";
+            AsynchResponse upload = new AsynchResponse(null, null, null, null, 4096, 4096);
+            Assert.Equal("1", upload.uploadData(LocalServer.Prefix + "upload", null, Env.Path("Response/twice.txt")));
+            Assert.Equal("1", upload.uploadData(LocalServer.Prefix + "upload", null, Env.Path("Response/twice.txt")));
+        }
+    }
+
+    [Fact]
+    public void EachReportOfANonBulkExtractionGetsItsOwnInstruction()
+    {
+        File.WriteAllText(Env.Path("Response/parts.xml"), "<Data/>");
+        File.WriteAllText(Env.Path("Response/stock.csv"), "a,");
+        new FileUtility("RG_3001").ReturnReportFileFromPC("3001", new List<string> { Env.Path("Response/parts.xml"), Env.Path("Response/stock.csv") }, "parts", false, false);
+        Assert.Equal(2, Directory.GetFiles(Env.Path("Upload")).Length);
+    }
+
+    [Fact]
+    public void BulkReportThatCannotBeZippedIsNotPosted()
+    {
+        Assert.ThrowsAny<Exception>(() => new FileUtility("RG_3001").ReturnReportFileFromPC("3001", new List<string> { Env.Path("Response/gone.csv") }, "gone", true, false));
+        Assert.Empty(Directory.GetFiles(Env.Path("Upload")));
     }
 
     [Fact]

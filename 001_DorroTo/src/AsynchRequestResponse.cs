@@ -14,6 +14,8 @@ namespace DorroTo
 	{
 		public ManualResetEvent allDone = new ManualResetEvent(false);
 		public string _responceData="";
+		// Set by a callback that failed, so downloadData returns no data rather than part of it.
+		private Exception downloadError;
 		string host;
 		string port;
 		string username;
@@ -111,7 +113,18 @@ namespace DorroTo
 				log.Debug("start webrequest.BeginGetResponse in downloadData ");
 				webRequest.BeginGetResponse(new AsyncCallback(RespCallback), state);
 				
-				allDone.WaitOne();
+				// An asynchronous request has no timeout of its own: one that outlasts the
+				// request's Timeout is aborted, which ends its callbacks.
+				if(!allDone.WaitOne(webRequest.Timeout))
+				{
+					webRequest.Abort();
+					allDone.WaitOne();
+					throw new WebException("downloadData timed out", WebExceptionStatus.Timeout);
+				}
+				if(downloadError != null)
+				{
+					throw downloadError;
+				}
 			
 				data =state.requestData.ToArray();
 				
@@ -211,6 +224,7 @@ namespace DorroTo
 			catch(WebException e)
 			{
 				log.Error("WebException Raised in RespCallback ",e);
+				downloadError = e;
 				try
 				{
 					if(asynchronousResult!=null)
@@ -227,6 +241,7 @@ namespace DorroTo
 			catch(Exception e)
 			{
 				log.Error("Exception Raised in RespCallback e ",e);
+				downloadError = e;
 				try
 				{
 					if(asynchronousResult!=null)
@@ -365,6 +380,8 @@ namespace DorroTo
 			}
 			catch(WebException e)
 			{
+				log.Error("WebException Raised in ReadCallBack ",e);
+				downloadError = e;
 				try
 				{
 					if(responseStream!=null)
@@ -391,6 +408,7 @@ namespace DorroTo
 			catch(Exception e)
 			{
 				log.Error("Exception Raised in ReadCallBack ",e);
+				downloadError = e;
 
 				try
 				{

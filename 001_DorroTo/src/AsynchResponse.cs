@@ -259,9 +259,9 @@ namespace DorroTo
             }
             finally
             {
-                // allDone is closed even on success, so a second uploadData call on this instance
-                // would fail at WaitOne.
-                allDone.Close();
+                // allDone is reset, not closed, so a second uploadData call on this instance waits
+                // for its own body again.
+                allDone.Reset();
                 if (rs != null)
                 {
                     rs.requestData = null;

@@ -16,7 +16,7 @@ namespace DorroTo
             try
             {
                 // The logger comes from the LogName argument; if that is missing, log is still
-                // null when the catch runs.
+                // null when the catch runs, which then logs nothing.
                 log = new Logger(argInfo.GetValue("LogName").ToString());
                 log.Debug("In CaptureTextCommand Execute");
                 FileInfo fl = new FileInfo(argInfo.GetValue("SaveToFileName").ToString());
@@ -43,7 +43,8 @@ namespace DorroTo
             }
             catch (Exception x)
             {
-                log.Error("Error In CaptureTextCommand Execute", x);
+                if (log != null)
+                    log.Error("Error In CaptureTextCommand Execute", x);
                 // Any failure returns null rather than a partial result, which callers treat as no
                 // capture.
                 return null;

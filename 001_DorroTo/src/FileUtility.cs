@@ -213,13 +213,11 @@ namespace DorroTo
             try
             {                
                 // Bulk mode sends one zip containing every file under a single instruction.
-                // Otherwise each file gets its own instruction and wait. All of these share
-                // saveToFileName, so they need waitForUploadData Y: without that wait, each
-                // instruction file overwrites the one before it before the watcher posts it.
+                // Otherwise each file gets its own instruction and wait, named after
+                // saveToFileName and the file, so that none overwrites another.
                 if (bulkUpload)
                 {
-                    // If BulkFileZip fails it returns an empty string, and that empty name is
-                    // still passed on.
+                    // If BulkFileZip fails it throws, and nothing is passed on.
                     string fileName =BulkFileZip(fileNameList, encrypt);
                     string innerZipFileName = Path.GetFileName(fileName);
                     log.Debug("ReturnReportFileFromPC innerZipFileName=" + innerZipFileName);
@@ -298,6 +296,7 @@ namespace DorroTo
                     catch (Exception ex)
                     {
                         log.Error("Error in Moving File", ex);
+                        throw;
                     }
 
                 }
@@ -312,7 +311,7 @@ namespace DorroTo
             catch (Exception exp)
             {
                 log.Error("Error in BulkFileZip", exp);
-                
+                throw;
             }
             finally
             {
@@ -331,8 +330,7 @@ namespace DorroTo
                     log.Error("Error in BulkFileZip", ex);
                 }
             }
-            // This point is reached only after an exception, where zipFileName is either "" or the
-            // path set before the failure.
+            // Not reached: the zip name is returned above, and every failure is rethrown.
             return zipFileName;
 
         }
@@ -383,13 +381,13 @@ namespace DorroTo
                     //Serialize information, so that it can be uploaded to the PC AGent
 
                     //create new instruction file and delete the old one having same name plus zip too.
-                    serializeFullPath = Application.StartupPath + @"\Upload\" + saveToFileName;
+                    serializeFullPath = Application.StartupPath + @"\Upload\" + saveToFileName + "_" + innerZipFileName;
 
                     SerializeUploadInformationXML(dealerID, "1", zipFileName, saveToFileName, innerZipFileName, fileName, serializeFullPath, ignoreZIPData, IsEncrypt);
 
 
                     //Now wait for the data to upload.
-                    waitForUploadData(Application.StartupPath + @"\Upload\" + saveToFileName);
+                    waitForUploadData(serializeFullPath);
                 }
             }
             catch (Exception ex)
@@ -455,9 +453,9 @@ namespace DorroTo
             }
             #endregion
             AsynchRequestResponse fileDownload = new AsynchRequestResponse(host, port, username, password, logName, buffer_download, buffer_upload);
-            // The response bytes are decoded as ASCII, so any non-ASCII characters come out as
-            // '?'.
-            string someXML = System.Text.Encoding.ASCII.GetString(fileDownload.downloadData(url, querystring));
+            // The response bytes are decoded as UTF-8, the encoding of an XML document that
+            // declares none.
+            string someXML = System.Text.Encoding.UTF8.GetString(fileDownload.downloadData(url, querystring));
             return someXML;
         }
         #endregion
@@ -599,9 +597,10 @@ namespace DorroTo
             }
             catch (Exception ex)
             {
-                // Serialization and save errors are only logged. Callers still go on to wait for
-                // an instruction file that may never appear.
+                // Serialization and save errors are logged and rethrown, so callers do not wait
+                // for an instruction file that never appears.
                 log.Error("Error in SerializeUploadInformationXML", ex);
+                throw;
             }
         }
 
@@ -647,6 +646,7 @@ namespace DorroTo
             catch (Exception ex)
             {
                 log.Error("Error in SerializeUploadInformationXML", ex);
+                throw;
             }
         }
 
@@ -687,6 +687,7 @@ namespace DorroTo
             catch (Exception ex)
             {
                 log.Error("Error in SerializeUploadInformationXML", ex);
+                throw;
             }
         }
         #endregion /* Xml serialization for encryption  && decryption */
@@ -745,6 +746,7 @@ namespace DorroTo
             catch (Exception ex)
             {
                 log.Error("Error encountered during SaveInstructionFile.", ex);
+                throw;
             }
         }
         #endregion /* Serializes the information in xml format, like FilePath to be used for Upload and the passed Cookie */

@@ -53,9 +53,10 @@ namespace DorroTo
                 if (DuplicateToken(tokenHandle, 2, ref dupeTokenHandle) == false)
                 {
                     int ret = Marshal.GetLastWin32Error();
-                    // tokenHandle is also closed in the finally block. On this path CloseHandle is
-                    // called twice on the same handle.
+                    // tokenHandle is cleared once closed, so the finally block does not close it
+                    // again.
                     CloseHandle(tokenHandle);
+                    tokenHandle = IntPtr.Zero;
                     sResult += "DuplicateToken() failed with error code: " + ret + "\r\n";
                     return null;
                 }

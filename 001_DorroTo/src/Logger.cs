@@ -89,9 +89,6 @@ namespace DorroTo
             
         }
 
-        /// <summary>
-        /// The combined text has no trailing newline, so the next entry continues on the same line.
-        /// </summary>
         public void Error(object log1, System.Exception e)
         {
             try
@@ -127,7 +124,7 @@ namespace DorroTo
                 {
                 }
                 System.IO.File.AppendAllText(logName, "ERROR:: " + System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff")
-                    + "::" + log1 + errorMess.ToString());
+                    + "::" + log1 + errorMess.ToString() + Environment.NewLine);
             }
             catch (System.Exception ex)
             {

@@ -45,7 +45,7 @@ namespace DorroTo
 
         /// <summary>
         /// Builds the response XML from the captured data and writes it back to the requesting PC;
-        /// any exception is only logged, so the caller gets no response file and no signal.
+        /// any exception is logged and rethrown, so the caller can report the error instead.
         /// </summary>
         public void writeOutPutXML(Dictionary<string, string> data, XMLData xData,
             string agent, string dealerStr, bool isReportGenPCAgent, string saveToFileName, ref bool sendLogHistry)
@@ -226,6 +226,7 @@ namespace DorroTo
             catch (Exception e)
             {
                 log.Error(e);
+                throw;
             }
         }
 

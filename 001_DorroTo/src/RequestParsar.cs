@@ -112,8 +112,8 @@ namespace DorroTo
                 port = regHandler.ProxyPort;
                 password = regHandler.ProxyPassword;
                 username = regHandler.ProxyUser;
-                // Settings are read in order. If one is missing, it and those after it stay null
-                // or 0, and the download is still attempted.
+                // Settings are read in order. If one is missing, the error is logged and rethrown,
+                // so nothing is downloaded.
                 BUFFER_SIZE_DOWNLOAD = Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["BUFFER_SIZE_DOWNLOAD"].ToString());
                 BUFFER_SIZE_UPLOAD = Convert.ToInt32(System.Configuration.ConfigurationManager.AppSettings["BUFFER_SIZE_UPLOAD"].ToString());
                 inBoxURL = ConfigurationManager.AppSettings["InboxURL"].ToString();
@@ -121,13 +121,14 @@ namespace DorroTo
             catch (Exception e)
             {
                 log.Error("ProxyIP/ProxyPort/ProxyPassword/ProxyUsername not define in registry.,Message=" + e.Message);
+                throw;
             }
             NameValueCollection qStr = new NameValueCollection();
             qStr["dealerID"] = dealerId;
             AsynchRequestResponse arr = new AsynchRequestResponse(host, port, username, password, logname, BUFFER_SIZE_DOWNLOAD, BUFFER_SIZE_UPLOAD);
 
-            // The bytes are decoded as ASCII, so any byte above 127 becomes '?'.
-            string responseResult = System.Text.Encoding.ASCII.GetString(arr.downloadData(inBoxURL, qStr));
+            // The bytes are decoded as UTF-8, the encoding of an XML document that declares none.
+            string responseResult = System.Text.Encoding.UTF8.GetString(arr.downloadData(inBoxURL, qStr));
 
             return responseResult;
 

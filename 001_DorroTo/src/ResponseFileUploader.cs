@@ -62,7 +62,7 @@ namespace DorroTo
 				log.Error("Error in UploadToServer",e);
 
 			}
-			return true;
+			return false;
 		}
 
 

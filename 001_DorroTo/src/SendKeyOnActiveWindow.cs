@@ -19,7 +19,7 @@ namespace DorroTo
             try
             {
                 // The logger is created inside the try. If reading "LogName" throws, log is still
-                // null when the catch block runs.
+                // null when the catch block runs, which then logs nothing.
                 log = new Logger(argInfo.GetValue("LogName").ToString());
                 VariableUtility variableUtility = new VariableUtility(argInfo.GetValue("LogName").ToString());
                 variableUtility.SetVariable(argInfo.Arguments);
@@ -29,7 +29,8 @@ namespace DorroTo
             }
             catch (Exception ex)
             {
-                log.Error("Exception In SendKeyOnActiveWindow Execute", ex);
+                if (log != null)
+                    log.Error("Exception In SendKeyOnActiveWindow Execute", ex);
             }
             return null;
         }

@@ -70,6 +70,11 @@ namespace DorroTo
 				{
 					return true;
 				}
+				// A start later than the end is a window that runs past midnight, e.g. 22:00 to 06:00.
+				if(startTimeSpan > endTimeSpan && (startTimeSpan <= timeNow || endTimeSpan >= timeNow))
+				{
+					return true;
+				}
 			}
 			catch(Exception ex)
 			{

@@ -23,8 +23,8 @@ namespace DorroTo
         #region public methods
 
         /// <summary>
-        /// Reads the pool bounds from MaxWorkerThreads and MinWorkerThreads; a missing key throws
-        /// ArgumentNullException, which the FormatException catch does not handle.
+        /// Reads the pool bounds from MaxWorkerThreads and MinWorkerThreads; a missing or bad value
+        /// falls back to the library defaults.
         /// </summary>
         public void CreatePool()
         {
@@ -35,7 +35,7 @@ namespace DorroTo
                 maxWorkerThreads = int.Parse(System.Configuration.ConfigurationManager.AppSettings["MaxWorkerThreads"]);
                 minWorkerThreads = int.Parse(System.Configuration.ConfigurationManager.AppSettings["MinWorkerThreads"]);
             }
-            catch (System.FormatException)
+            catch (Exception)
             {
                 maxWorkerThreads = 0;
                 minWorkerThreads = 0;

@@ -160,8 +160,7 @@ namespace DorroTo
         }
 
         /// <summary>
-        /// Returns the BOOL_VAL result; if the command threw, retInfo still holds the previous
-        /// call's result or is null.
+        /// Returns the BOOL_VAL result; false if the command threw.
         /// </summary>
         public bool RunApplication(string path, string[] args1)
         {
@@ -179,6 +178,7 @@ namespace DorroTo
             catch (Exception x)
             {
                 log.Error("Error In RunApplication", x);
+                return false;
             }
 
             return retInfo.GetBoolValue("BOOL_VAL");
@@ -206,6 +206,7 @@ namespace DorroTo
             catch (Exception x)
             {
                 log.Error("Error In IsWindowExist", x);
+                return null;
             }
 
             if (retInfo == null)
@@ -319,15 +320,19 @@ namespace DorroTo
         public bool ExecuteByWcf(string Processname)
         {
             bool b = false;
+            TORVORIXAutomationServiceClient obj = null;
 
             try
             {
-                TORVORIXAutomationServiceClient obj=new TORVORIXAutomationServiceClient();
+                obj=new TORVORIXAutomationServiceClient();
                 b=obj.ExecuteRestartProcess(Processname);
+                obj.Close();
             }
             catch (Exception x)
             {
                 log.Error("Error In ExecuteByWcf",x);
+                if (obj != null)
+                    obj.Abort();
                 return b;
             }
             return b;

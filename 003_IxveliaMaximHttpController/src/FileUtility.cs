@@ -214,7 +214,9 @@ namespace IxveliaMaximHttpController
                 if (zipFileWithPath != null && zipFileWithPath.Length > 0)
                 {
                     AsynchRequestResponse ReqResponse = new AsynchRequestResponse(host, port, username, password, SizeToDownload, SizeToUpload);
-                    ReqResponse.uploadData(uploadURL, querystring, zipFileWithPath);
+                    // "-1" is uploadData's answer for a failed upload.
+                    if (ReqResponse.uploadData(uploadURL, querystring, zipFileWithPath) == "-1")
+                        throw new System.Net.WebException("Upload of " + zipFileWithPath + " to " + uploadURL + " failed.");
 
                     // The zip is removed after a successful upload; the source file is left in
                     // place.
@@ -279,7 +281,8 @@ namespace IxveliaMaximHttpController
                     }
 
                     AsynchRequestResponse ReqResponse = new AsynchRequestResponse(host, port, username, password, SizeToDownload, SizeToUpload);
-                    ReqResponse.uploadData(uploadURL, querystring, zipFileWithPath);
+                    if (ReqResponse.uploadData(uploadURL, querystring, zipFileWithPath) == "-1")
+                        throw new System.Net.WebException("Upload of " + zipFileWithPath + " to " + uploadURL + " failed.");
 
                     File.Delete(zipFileWithPath);
                 }

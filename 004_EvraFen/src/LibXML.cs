@@ -138,11 +138,11 @@ namespace EvraFen
             object obj = null;
             try
             {
-                // The text is turned into UTF-8 bytes before parsing, whatever encoding argument
-                // was given.
-                using (MemoryStream stream = new MemoryStream(UTF8Encoding.UTF8.GetBytes(xmlBuffer)))
+                // The text is parsed as it is, already decoded, so neither the encoding its prolog
+                // declares nor the encoding argument can mismatch it.
+                using (StringReader text = new StringReader(xmlBuffer))
                 {
-                    XmlTextReader reader = new XmlTextReader(stream);
+                    XmlTextReader reader = new XmlTextReader(text);
                     // With no resolver, the reader does not fetch external entities or DTDs named
                     // in the input.
                     reader.XmlResolver = null;
@@ -271,6 +271,7 @@ namespace EvraFen
             settings.IndentChars = IndentChars;
             if (encoding == null)
                 encoding = UTF8Encoding.UTF8;
+            settings.Encoding = encoding;
 
             try
             {
@@ -382,6 +383,8 @@ namespace EvraFen
             settings.IndentChars = IndentChars;
             if (encoding == null)
                 encoding = UTF8Encoding.UTF8;
+            // The writer encodes in the same encoding that reads its bytes back.
+            settings.Encoding = encoding;
 
             // The buffer is created outside the using block so that its bytes can still be read
             // after the writer is closed; the finally block closes it on both paths.
@@ -434,8 +437,9 @@ namespace EvraFen
         /// <returns></returns>
         private static string ByteArrayToString(Encoding encoding, byte[] byteArray)
         {
-            // Trim removes leading and trailing whitespace from the decoded text.
-            return encoding.GetString(byteArray).Trim();
+            // The reader drops the byte order mark that the writer puts first; Trim removes
+            // leading and trailing whitespace from the decoded text.
+            return new StreamReader(new MemoryStream(byteArray), encoding).ReadToEnd().Trim();
         }
     }
 
@@ -509,7 +513,8 @@ namespace EvraFen
 
         public static ISerializerFactory GetFactory(Type t)
         {
-            String key = FindBestMatch(t.Namespace);
+            // A type in the global namespace has a null Namespace, which no key prefixes.
+            String key = FindBestMatch(t.Namespace ?? "");
             // The key comes from nameList, which holds the same lower-case strings as the
             // dictionary, so this indexer finds it.
             if (!String.IsNullOrEmpty(key)) return factCache[key];

@@ -5,6 +5,8 @@ using System.IO;
 using System.Windows.Forms;
 using DorroTo.SqlProcessor.Common;
 using System.Data.Common;
+using System.Security;
+using System.Xml;
 
 namespace DorroTo.SqlProcessor
 {
@@ -53,13 +55,13 @@ namespace DorroTo.SqlProcessor
             str.Append("_");
             str.Append("RO");
             str.Append("_");
-            str.Append(DateTime.Now.Month);            
-            str.Append(DateTime.Now.Day);
+            str.Append(DateTime.Now.Month.ToString("00"));            
+            str.Append(DateTime.Now.Day.ToString("00"));
             str.Append(DateTime.Now.Year);
             str.Append("_");
-            str.Append(DateTime.Now.Hour);
-            str.Append(DateTime.Now.Minute);
-            str.Append(DateTime.Now.Second);
+            str.Append(DateTime.Now.Hour.ToString("00"));
+            str.Append(DateTime.Now.Minute.ToString("00"));
+            str.Append(DateTime.Now.Second.ToString("00"));
             str.Append(".");
             str.Append(res);
 
@@ -132,6 +134,8 @@ namespace DorroTo.SqlProcessor
 
                 fileName = Application.StartupPath + "\\Response\\" + fileName + extn;
                 log.Debug("FileName Is" + fileName);
+                // Rows are appended below, so a file left by an earlier run is removed first.
+                File.Delete(fileName);
                 if (reader != null && reader.Tables.Count > 0)
                 {
                     DataTable data = reader.Tables[0];
@@ -161,7 +165,8 @@ namespace DorroTo.SqlProcessor
                                 str.Append(info.Delimeter);
                             }
                             str.AppendLine("");
-                            if (IsFileSizeGreater(str))
+                            // The last row stays in the buffer, so the check below sees the records.
+                            if (IsFileSizeGreater(str) && i < data.Rows.Count - 1)
                             {
 
                                 File.AppendAllText(fileName, str.ToString());
@@ -272,7 +277,7 @@ namespace DorroTo.SqlProcessor
                             str.Append("<");
                             str.Append("Col");
                             str.Append(">");
-                            str.Append(getWrappedHeader(name));
+                            str.Append(SecurityElement.Escape(getWrappedHeader(name)));
                             str.Append("</");
                             str.Append("Col");
                             str.Append(">");
@@ -290,7 +295,8 @@ namespace DorroTo.SqlProcessor
                     str.AppendLine(">");
                     for (int j = 0; j < odbcReader.FieldCount; j++)
                     {
-                        string columnName = odbcReader.GetName(j);
+                        // An alias that is no XML name, such as "ro number", is encoded as one.
+                        string columnName = XmlConvert.EncodeLocalName(odbcReader.GetName(j));
                         object val = odbcReader.GetValue(j);
 
                         str.Append("<");
@@ -330,6 +336,8 @@ namespace DorroTo.SqlProcessor
             log.Debug("In convertDataAsXML");
             StringBuilder str = new StringBuilder();
             fileName = Application.StartupPath + "\\Response\\" + fileName + ".xml";
+            // The document is appended below, so a file left by an earlier run is removed first.
+            File.Delete(fileName);
             DataTable data = reader.Tables[0];
             int colCount = data.Columns.Count;
             str.Append("<?xml version=\"1.0\" encoding=\"utf-8\"?>");
@@ -347,7 +355,7 @@ namespace DorroTo.SqlProcessor
                     str.Append("<");
                     str.Append("Col");
                     str.Append(">");
-                    str.Append(getWrappedHeader(name));
+                    str.Append(SecurityElement.Escape(getWrappedHeader(name)));
                     str.Append("</");
                     str.Append("Col");
                     str.Append(">");
@@ -365,7 +373,7 @@ namespace DorroTo.SqlProcessor
                     str.AppendLine(">");
                     for (int j = 0; j < colCount; j++)
                     {
-                        string columnName = data.Columns[j].ColumnName;
+                        string columnName = XmlConvert.EncodeLocalName(data.Columns[j].ColumnName);
                         object val = data.Rows[i][j];
                         str.Append("<");
                         str.Append(columnName);

@@ -130,9 +130,9 @@ namespace DorroTo.WinCommands
                 }
                 else
                     result = "User already exists!";
-                // This clears _ErrorMsg even when the group step set it, although the result
-                // string still holds that message.
-                _ErrorMsg = "";
+                // _ErrorMsg is cleared unless the group step set it as the result.
+                if (result != _ErrorMsg)
+                    _ErrorMsg = "";
             }
             catch (Exception ex)
             {

@@ -118,10 +118,13 @@ namespace DorroTo.WinCommands
                 OUTVarReturn[0] = e.Message + Marshal.GetLastWin32Error();
                 OUTVarReturn[1] = false;
                 function_return_value = OUTVarReturn;
+                // A desktop opened before the failure, say in a locked event subscriber, is closed.
+                if (p_lngHwnd != 0)
+                    p_lngHwnd = CloseDesktop(p_lngHwnd);
                 return function_return_value;
             }
-            // The desktop handle is closed only on the paths that reach this line. The early
-            // return after a failed OpenDesktop has no handle to close.
+            // The desktop handle is closed here or in the catch. The early return after a failed
+            // OpenDesktop has no handle to close.
             p_lngHwnd = CloseDesktop(p_lngHwnd);
             return function_return_value;
 		}
